@@ -11,6 +11,7 @@ namespace PainelNovo
         {
            
             _connectionString = $"Data Source=sqlserver.example,1435;Initial Catalog=vendas_db;User ID=app_user;Password=<PASSWORD>;TrustServerCertificate=True;Encrypt=False;MultipleActiveResultSets=True;";
+            _connectionString = Environment.GetEnvironmentVariable("PAINEL_CONEXAO") ?? _connectionString;
         }
 
         /// <summary>
