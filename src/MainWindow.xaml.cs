@@ -97,9 +97,9 @@ namespace PainelNovo
                 : 0;
 
             // This turns the ratio into a change. Current 120 against previous 100 gives 120,
-            // shown as 20%. Current 80 gives -20%. A current total of 0 gives a ratio of 0, which
-            // is left as 0%, not -100%. No previous total also shows 0%.
-            if (crescimentoMensal > 0)
+            // shown as 20%. Current 80 gives -20%. A current total of 0 gives -100%. No previous
+            // total shows 0%.
+            if (mesAnterior > 0)
                 crescimentoMensal = crescimentoMensal - 100f;
 
             // The result is measured in percentage points against the target. For example, 20%
@@ -111,7 +111,7 @@ namespace PainelNovo
                 ? (anoAtual / anoAnterior * 100f)
                 : 0;
 
-            if (crescimentoAnual > 0)
+            if (anoAnterior > 0)
                 crescimentoAnual = crescimentoAnual - 100f;
 
             float resultadoAnual = crescimentoAnual - metaCrescimentoAnualPercentual;
