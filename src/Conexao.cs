@@ -10,7 +10,7 @@ namespace PainelNovo
         public Conexao()
         {
            
-            _connectionString = $"Data Source=sqlserver.example,1435;Initial Catalog=vendas_db;User ID=app_user;Password=<PASSWORD>;TrustServerCertificate=True;Encrypt=False;MultipleActiveResultSets=True;";
+            _connectionString = $"Data Source=sqlserver.example,1435;Initial Catalog=vendas_db;User ID=app_user;Password=<PASSWORD>;TrustServerCertificate=True;Encrypt=True;MultipleActiveResultSets=True;";
             _connectionString = Environment.GetEnvironmentVariable("PAINEL_CONEXAO") ?? _connectionString;
         }
 

@@ -33,13 +33,21 @@ namespace PainelNovo
         // ============================
         private void CarregarPainel()
         {
-            AtualizarMesAtual();
-            AtualizarCards();
-            CarregarGraficoColunas();
+            try
+            {
+                AtualizarMesAtual();
+                AtualizarCards();
+                CarregarGraficoColunas();
 
-            // força animação ao carregar
-            AnimarCard(CardCrescimentoMensal);
-            AnimarCard(CardCrescimentoAnual);
+                // força animação ao carregar
+                AnimarCard(CardCrescimentoMensal);
+                AnimarCard(CardCrescimentoAnual);
+            }
+            catch (Exception)
+            {
+                // The database is unreachable or a query timed out: the last values stay on
+                // screen and the next tick tries again, instead of the dashboard crashing.
+            }
         }
         /// <summary>
         /// DispatcherTimer ticks on the UI thread, so every refresh runs all the queries
@@ -278,9 +286,9 @@ namespace PainelNovo
 
                 double crescimento = 0;
 
-                // A month after a zero month shows 0%, as does any month that is itself zero after
-                // a nonzero one (-100% is shown then).
-                if (mesAnterior > 0)
+                // A month after a zero month shows 0%, and so does a month after the current one,
+                // which has no rows yet. A past month that is zero after a nonzero one shows -100%.
+                if (mesAnterior > 0 && i < DateTime.Now.Month)
                     crescimento = (mesAtual / mesAnterior * 100.0) - 100.0;
 
                 crescimentos[i] = crescimento; // JANEIRO = 0
