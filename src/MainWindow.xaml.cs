@@ -297,11 +297,10 @@ namespace PainelNovo
             // 🔹 TEXTO EM CIMA DAS BARRAS (PORCENTAGEM, SEM SINAL)
             for (int i = 0; i < totais.Count; i++)
             {
-                double x = i;
                 double y = totais[i];
 
                 // The label sits 3% above the bar top. A zero bar puts its label at 0.
-                var txt = plt.Add.Text($"{crescimentos[i]:0}%", x, y + y * 0.03);
+                var txt = plt.Add.Text($"{crescimentos[i]:0}%", i, y + y * 0.03);
                 txt.LabelFontColor = ScottPlot.Colors.White;
                 txt.LabelFontSize = 18;
                 txt.LabelBold = true;
